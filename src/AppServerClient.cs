@@ -19,8 +19,7 @@ namespace AppServerProxy
     public class AppServerClient : IAppServerClient, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced by Set_Appserver on every reconnect. The old channel is neither closed nor
-        /// aborted at that point.
+        /// Replaced by Set_Appserver on every reconnect. The old channel is aborted at that point.
         /// </summary>
         IAppServerService com = null;
         /// <summary>
@@ -67,8 +66,8 @@ namespace AppServerProxy
         #region IAppServer Members
 
         /// <summary>
-        /// A communication or timeout failure triggers one reconnect and one retry, and that retry
-        /// is not guarded. A second failure propagates as a raw WCF exception, not as COMException.
+        /// A communication or timeout failure triggers one reconnect and is then reported. The delta
+        /// is not sent again, since the service may already have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -90,35 +89,17 @@ namespace AppServerProxy
             {
                 throw new COMException(Ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException Ex)
             {
                 InicializaServer();
 
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(Ex.GetType().FullName + Message);
             }
-            catch (TimeoutException )
+            catch (TimeoutException Ex)
             {
                 InicializaServer();
 
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(Ex.GetType().FullName + Message);
             }
             catch (System.Exception Ex)
             {
@@ -351,6 +332,10 @@ namespace AppServerProxy
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
@@ -572,9 +557,9 @@ namespace AppServerProxy
         }
 
         /// <summary>
-        /// The cast happens inside try, so a bad input shape becomes a COMException. On a
-        /// communication failure or timeout the input is cast again after reconnecting and the SQL
-        /// call is sent a second time.
+        /// The cast happens inside try, so a bad input shape becomes a COMException. A communication
+        /// failure or timeout triggers one reconnect and is then reported. The SQL call is not sent
+        /// again, since the service may already have executed it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -593,31 +578,17 @@ namespace AppServerProxy
             {
                 throw new COMException(Ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException Ex)
             {
                 InicializaServer();
 
-                object[] ParametrosIN = (object[])pDataIN;
-                object[] Salida;
-
-                int result = com.EjecutarSQL(ParametrosIN, out Salida, out pStError);
-
-                pDataOUT = Salida;
-
-                return result;
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException Ex)
             {
                 InicializaServer();
 
-                object[] ParametrosIN = (object[])pDataIN;
-                object[] Salida;
-
-                int result = com.EjecutarSQL(ParametrosIN, out Salida, out pStError);
-
-                pDataOUT = Salida;
-
-                return result;
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception Ex)
             {
@@ -666,7 +637,7 @@ namespace AppServerProxy
         }
 
         /// <summary>
-        /// Retries once after a reconnect, the same way EjecutarSQL does.
+        /// Retries once after a reconnect.
         /// </summary>
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {
@@ -727,8 +698,8 @@ namespace AppServerProxy
         { }
 
         /// <summary>
-        /// A faulted channel must be aborted, because Close on it throws. Only the current channel
-        /// is released; channels replaced by earlier reconnects are not.
+        /// A faulted channel must be aborted, because Close on it throws. A Close that fails aborts
+        /// the channel too. Channels replaced by earlier reconnects were aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {
@@ -741,7 +712,18 @@ namespace AppServerProxy
                 }
                 else
                 {
-                    channel.Close();
+                    try
+                    {
+                        channel.Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        channel.Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        channel.Abort();
+                    }
                 }
             }
         }

@@ -193,12 +193,6 @@ namespace AppServerProxy.Tests
             Assert.Equal("ProgramLogin(ana)", AppServerService.Calls[AppServerService.Calls.Count - 2]);
 
             DropSession();
-            Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("P", "d", 0, out count, ref owner));
-
-            DropSession();
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT 1" }, out output, out error));
-
-            DropSession();
             Assert.Equal(1, client.Progreso(new object[] { "P" }, out output, out error));
             Assert.Equal("ProgramLogin(ana)", AppServerService.Calls[AppServerService.Calls.Count - 2]);
         }
@@ -237,6 +231,20 @@ namespace AppServerProxy.Tests
             LoggedInThenDropped();
             raised = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
             Assert.Equal(typeof(TimeoutException).FullName + "  " + Inactivity, raised.Message);
+
+            // Writes reconnect but are not sent again: the service may have applied them already.
+            Connect();
+            LoggedInThenDropped();
+            object owner = "o";
+            int count;
+            raised = Assert.Throws<COMException>(() => client.AS_ApplyUpdates("P", "d", 0, out count, ref owner));
+            Assert.Equal(typeof(TimeoutException).FullName + Inactivity, raised.Message);
+            Assert.Equal("ProgramLogin(ana)", LastCall);
+
+            DropSession();
+            raised = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "INSERT" }, out output, out error));
+            Assert.Equal(typeof(TimeoutException).FullName + "  " + Inactivity, raised.Message);
+            Assert.Equal("ProgramLogin(ana)", LastCall);
 
             Connect();
             LoggedInThenDropped();
