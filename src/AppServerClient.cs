@@ -508,9 +508,7 @@ namespace AppServerProxy
             {
                 object[] ParametrosIN = (object[])pDataIN;
 
-                int result = com.GenerarRMT(ParametrosIN);
-
-                return result;
+                return com.GenerarRMT(ParametrosIN);
             }
             catch (FaultException Ex)
             {
@@ -607,8 +605,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIn;
                 object[] Salida;
 
-                // The cast from int is redundant; the contract already returns int.
-                int result = (int)com.Procesar(ParametrosIN, out Salida, out pStError);
+                int result = com.Procesar(ParametrosIN, out Salida, out pStError);
 
                 pDataOut = Salida;
 
