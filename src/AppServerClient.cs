@@ -9,8 +9,8 @@ namespace AppServerProxy
 {
     /// <summary>
     /// COM-visible bridge between a legacy client and a session-based WCF service. Every public
-    /// call forwards to the channel in com, which stays null until Set_Appserver runs, so calls
-    /// made before it fail and come back as COMException.
+    /// call forwards to the channel in the service field, which stays null until Set_Appserver
+    /// runs, so calls made before it fail and come back as COMException.
     /// </summary>
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.AutoDual)]
@@ -21,7 +21,7 @@ namespace AppServerProxy
         /// <summary>
         /// Replaced by Set_Appserver on every reconnect. The old channel is aborted at that point.
         /// </summary>
-        IAppServerService com = null;
+        IAppServerService service = null;
         /// <summary>
         /// Login input kept by ProgramLogin so InicializaServer can log in again with the same data
         /// after a dropped connection.
@@ -73,7 +73,7 @@ namespace AppServerProxy
         {
             try
             {
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result is turned into DBNull for the COM caller.
                 if (result == null)
@@ -138,7 +138,7 @@ namespace AppServerProxy
 
             try
             {
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
+                object result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
                 // Params is always handed back to the caller as an empty string. Anything the
                 // service returns in Parametros is dropped.
                 Params = "";
@@ -153,7 +153,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
+                object result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
                 Params = "";
 
                 return result;
@@ -162,7 +162,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
+                object result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Parametros, ref OwnerData);
                 Params = "";
 
                 return result;
@@ -193,7 +193,7 @@ namespace AppServerProxy
 
             try
             {
-                return com.AS_DataRequest(ProviderName, Parametros);
+                return service.AS_DataRequest(ProviderName, Parametros);
             }
             catch (FaultException Ex)
             {
@@ -203,7 +203,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                return com.AS_DataRequest(ProviderName, Parametros);
+                return service.AS_DataRequest(ProviderName, Parametros);
             }
             catch (TimeoutException Ex)
             {
@@ -219,7 +219,7 @@ namespace AppServerProxy
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (FaultException Ex)
             {
@@ -229,7 +229,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (TimeoutException Ex)
             {
@@ -245,7 +245,7 @@ namespace AppServerProxy
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException Ex)
             {
@@ -255,7 +255,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException Ex)
             {
@@ -271,7 +271,7 @@ namespace AppServerProxy
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException Ex)
             {
@@ -281,7 +281,7 @@ namespace AppServerProxy
             {
                 InicializaServer();
 
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException Ex)
             {
@@ -301,7 +301,7 @@ namespace AppServerProxy
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                service.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException Ex)
             {
@@ -332,11 +332,11 @@ namespace AppServerProxy
             g_valueA = valueA;
             g_valueB = valueB;
 
-            if (com != null)
+            if (service != null)
             {
-                ((IClientChannel)com).Abort();
+                ((IClientChannel)service).Abort();
             }
-            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            service = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace AppServerProxy
                 g_data_in = p_data_in;
                 object[] Parametros = (object[])p_data_in;
                 object[] Salida;
-                int result = com.ProgramLogin(Parametros, out Salida, out p_txtError);
+                int result = service.ProgramLogin(Parametros, out Salida, out p_txtError);
                 p_data_out = Salida;
                 return result;
             }
@@ -398,7 +398,7 @@ namespace AppServerProxy
             try
             {
                 object[] Salida;
-                int result = com.Generic(ParametrosIN, out Salida);
+                int result = service.Generic(ParametrosIN, out Salida);
 
                 pDataOUT = Salida;
                 return result;
@@ -429,7 +429,7 @@ namespace AppServerProxy
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return service.BuscarFechaServidor();
             }
             catch (FaultException Ex)
             {
@@ -453,7 +453,7 @@ namespace AppServerProxy
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                service.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException Ex)
             {
@@ -480,7 +480,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pArrPrograma;
 
                 object[] Salida;
-                com.BuscarPathProgramaArreglo(ParametrosIN, pStParams, pStTipUsua, pStCodUsua, out Salida);
+                service.BuscarPathProgramaArreglo(ParametrosIN, pStParams, pStTipUsua, pStCodUsua, out Salida);
 
                 pDataOUT = Salida;
             }
@@ -508,7 +508,7 @@ namespace AppServerProxy
             {
                 object[] ParametrosIN = (object[])pDataIN;
 
-                return com.GenerarRMT(ParametrosIN);
+                return service.GenerarRMT(ParametrosIN);
             }
             catch (FaultException Ex)
             {
@@ -534,7 +534,7 @@ namespace AppServerProxy
             try
             {
                 object[] ParametrosIN = (object[])pDataIN;
-                com.AsignaEmpresa(ParametrosIN);
+                service.AsignaEmpresa(ParametrosIN);
             }
             catch (FaultException Ex)
             {
@@ -566,7 +566,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIN;
                 object[] Salida;
 
-                int result = com.EjecutarSQL(ParametrosIN, out Salida, out pStError);
+                int result = service.EjecutarSQL(ParametrosIN, out Salida, out pStError);
 
                 pDataOUT = Salida;
 
@@ -605,7 +605,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIn;
                 object[] Salida;
 
-                int result = com.Procesar(ParametrosIN, out Salida, out pStError);
+                int result = service.Procesar(ParametrosIN, out Salida, out pStError);
 
                 pDataOut = Salida;
 
@@ -643,7 +643,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIn;
                 object[] Salida;
 
-                int result = com.Progreso(ParametrosIN, out Salida, out pStError);
+                int result = service.Progreso(ParametrosIN, out Salida, out pStError);
 
                 pDataOut = Salida;
 
@@ -660,7 +660,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIn;
                 object[] Salida;
 
-                int result = com.Progreso(ParametrosIN, out Salida, out pStError);
+                int result = service.Progreso(ParametrosIN, out Salida, out pStError);
 
                 pDataOut = Salida;
 
@@ -673,7 +673,7 @@ namespace AppServerProxy
                 object[] ParametrosIN = (object[])pDataIn;
                 object[] Salida;
 
-                int result = com.Progreso(ParametrosIN, out Salida, out pStError);
+                int result = service.Progreso(ParametrosIN, out Salida, out pStError);
 
                 pDataOut = Salida;
 
@@ -700,9 +700,9 @@ namespace AppServerProxy
         /// </summary>
         public void Dispose()
         {
-            if(com != null)
+            if(service != null)
             {
-                IClientChannel channel = (IClientChannel)com;
+                IClientChannel channel = (IClientChannel)service;
                 if (channel.State == CommunicationState.Faulted)
                 {
                     channel.Abort();
